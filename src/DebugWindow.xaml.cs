@@ -166,13 +166,18 @@ namespace cLauncher
                     // collection throws, and the inner catch would then log that as an error.
                     if (uInstaller.Updates.Count > 0)
                     {
+                        // Install only installs updates that are downloaded, so download them first.
+                        WUApiLib.IUpdateDownloader uDownloader = uSession.CreateUpdateDownloader();
+                        uDownloader.Updates = uCollection;
+                        uDownloader.Download();
+
                         // With ForceQuiet set, the install runs without Windows Update dialogs,
                         // and the call blocks this UI thread until it finishes, so the window
                         // stops responding while updates install.
-                        uInstaller.Install();
+                        WUApiLib.IInstallationResult uInstallResult = uInstaller.Install();
 
                         // Reboot if necessary
-                        if (uInstaller.Install().RebootRequired)
+                        if (uInstallResult.RebootRequired)
                         {
                             bReboot = true;
                         }
@@ -203,7 +208,10 @@ namespace cLauncher
                 btnUpdates.Background = new SolidColorBrush(Colors.YellowGreen);
                 mw.writeDebug("----", "#FFD3D3D3", true);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                mw.writeDebug("Updates: " + ex.Message, "#FFD3D3D3", true);
+            }
         }
 
         private void btnDevicemanager_Click(object sender, RoutedEventArgs e)
@@ -272,7 +280,7 @@ namespace cLauncher
                         mw.writeDebug("Script niet gevonden", "#FFD3D3D3", true);
                     }
 
-                    btnScripts.Background = new SolidColorBrush(Colors.YellowGreen);
+                    btnOffice.Background = new SolidColorBrush(Colors.YellowGreen);
                 }
                 catch { }
             }
@@ -285,6 +293,7 @@ namespace cLauncher
                 // is registered, not that Office is activated.
                 if (gRootKey != null)
                 {
+                    gRootKey.Close();
                     ((MainWindow)System.Windows.Application.Current.MainWindow).writeDebug("Microsoft Office geactiveerd: OK", "#FFD3D3D3", true);
                 }
                 else

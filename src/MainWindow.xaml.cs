@@ -1,5 +1,6 @@
 using System;
 using System.Management;
+using System.Threading;
 using System.Windows;
 using ZXing;
 using ZXing.Common;
@@ -40,14 +41,18 @@ namespace cLauncher
         private void btnUpdates_Click(object sender, RoutedEventArgs e)
         {
             updateWindow.Show();
-            try
+            // Zoeken en installeren duurt lang: in een eigen thread, zodat het venster blijft reageren
+            new Thread(() =>
             {
-                updateWindow.Update();
-            }
-            catch (Exception ex)
-            {
-                writeDebugUpdate("Updates: " + ex.Message);
-            }
+                try
+                {
+                    updateWindow.Update();
+                }
+                catch (Exception ex)
+                {
+                    writeDebugUpdate("Updates: " + ex.Message);
+                }
+            }).Start();
         }
 
         #endregion

@@ -12,7 +12,7 @@ namespace cLauncher {
 		public class State { }
 
 		/// <summary>
-		/// Installer callback; each call advances the progress bar by one.
+		/// Installer callback, called on the installer's thread; sets the progress bar from the update's index.
 		/// </summary>
 		public class OnProgressChange : IInstallationProgressChangedCallback {
 			int Counter = 0;
@@ -25,8 +25,10 @@ namespace cLauncher {
 				Thread.Sleep(500);
 				string title = installationJob.Updates[index].Title;
 				string kbID = installationJob.Updates[index].KBArticleIDs[0];
-				((MainWindow)Application.Current.MainWindow).writeDebugUpdate($"Index: {index,2} - ID: {kbID} --- Args {callbackArgs.Progress.CurrentUpdateIndex} - Control:{(Counter++ == index)}");
-				((MainWindow)Application.Current.MainWindow).updateWindow.pbWindowsUpdate.Value += 1;
+				Application.Current.Dispatcher.Invoke(() => {
+					((MainWindow)Application.Current.MainWindow).writeDebugUpdate($"Index: {index,2} - ID: {kbID} --- Args {callbackArgs.Progress.CurrentUpdateIndex} - Control:{(Counter++ == index)}");
+					((MainWindow)Application.Current.MainWindow).updateWindow.pbWindowsUpdate.Value = index + 1;
+				});
 			}
 		}
 
@@ -36,10 +38,11 @@ namespace cLauncher {
 			public OnComplete(EventWaitHandle handle) { eventWait = handle; }
 			public void Invoke(IInstallationJob installationJob, IInstallationCompletedCallbackArgs callbackArgs) {
 				eventWait.Set();
-				((MainWindow)Application.Current.MainWindow).writeDebugUpdate($"In End");
+				Application.Current.Dispatcher.Invoke(() => ((MainWindow)Application.Current.MainWindow).writeDebugUpdate($"In End"));
 			}
 		}
 
+		// Runs on its own thread: the window is only reached through the Dispatcher.
 		public void Update() {
 			// Starts unsignaled; manual reset keeps it signaled once OnComplete sets it.
 			EventWaitHandle InstallHandle = new EventWaitHandle(false, EventResetMode.ManualReset);
@@ -59,11 +62,13 @@ namespace cLauncher {
 
 			// Criteria selects every update not yet installed.
 			ISearchResult result = updSearcher.Search("IsInstalled=0");
-			((MainWindow)Application.Current.MainWindow).writeDebugUpdate($"Search complete");
+			Dispatcher.Invoke(() => ((MainWindow)Application.Current.MainWindow).writeDebugUpdate($"Search complete"));
 
-			// One unit per found update, since each progress callback adds 1 to Value.
-			pbWindowsUpdate.Maximum = result.Updates.Count;
-			pbWindowsUpdate.Minimum = 0;
+			// One unit per found update; each progress callback sets Value from the update's index.
+			Dispatcher.Invoke(() => {
+				pbWindowsUpdate.Maximum = result.Updates.Count;
+				pbWindowsUpdate.Minimum = 0;
+			});
 
 			updinstaller = updSession.CreateUpdateInstaller();
 			updinstaller.ClientApplicationID = "TEST"; 
@@ -71,10 +76,21 @@ namespace cLauncher {
 
 			foreach (IUpdate update in result.Updates) {
 				int count = updinstaller.Updates.Add(update);
-				((MainWindow)Application.Current.MainWindow).writeDebugUpdate($"{count,2} - Adding: {update.KBArticleIDs[0]}");
+				Dispatcher.Invoke(() => ((MainWindow)Application.Current.MainWindow).writeDebugUpdate($"{count,2} - Adding: {update.KBArticleIDs[0]}"));
 			}
 
 			updinstaller.ClientApplicationID = "TEST";
+
+			// BeginInstall throws on an empty collection: nothing to do when the search found none.
+			if (updinstaller.Updates.Count == 0) {
+				InstallHandle.Close();
+				return;
+			}
+
+			// Only downloaded updates can be installed.
+			IUpdateDownloader downloader = updSession.CreateUpdateDownloader();
+			downloader.Updates = updinstaller.Updates;
+			downloader.Download();
 
 			job = updinstaller.BeginInstall(InstallProgressChanged, InstallComplete, InstallState);
 			// Blocks until OnComplete sets the handle, so EndInstall runs only after the job has
@@ -82,6 +98,7 @@ namespace cLauncher {
 			InstallHandle.WaitOne();
 
 			instResult = updinstaller.EndInstall(job);
+			InstallHandle.Close();
 		}
 
 		private void DataWindow_Closing(object sender, CancelEventArgs e) {

@@ -1,7 +1,8 @@
 // Stand-in for the Windows Update Agent (COM type library WUApiLib), which is part of Windows and
 // can't be had on Linux. It holds only the types and members that DebugWindow and UpdateWindow
 // call. A machine without Windows Update has no pending updates, so Search finds none; the
-// installer runs the callbacks over the updates it is given and never asks for a reboot.
+// downloader has nothing to fetch, and the installer runs the callbacks over the updates it is
+// given and never asks for a reboot.
 // Visual Studio's MSBuild references the real library instead (see cLauncher.csproj).
 using System.Collections;
 using System.Collections.Generic;
@@ -57,8 +58,14 @@ namespace WUApiLib {
 		IInstallationResult EndInstall(IInstallationJob value);
 	}
 
+	public interface IUpdateDownloader {
+		UpdateCollection Updates { get; set; }
+		void Download();
+	}
+
 	public class UpdateSession {
 		public IUpdateSearcher CreateUpdateSearcher() { return new UpdateSearcher(); }
+		public IUpdateDownloader CreateUpdateDownloader() { return new UpdateDownloader(); }
 		public IUpdateInstaller CreateUpdateInstaller() { return new UpdateInstaller(); }
 	}
 
@@ -85,6 +92,11 @@ namespace WUApiLib {
 	class UpdateSearcher : IUpdateSearcher {
 		public bool Online { get; set; }
 		public ISearchResult Search(string criteria) { return new SearchResult(); }
+	}
+
+	class UpdateDownloader : IUpdateDownloader {
+		public UpdateCollection Updates { get; set; }
+		public void Download() { }
 	}
 
 	class SearchResult : ISearchResult {
