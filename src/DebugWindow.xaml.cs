@@ -385,10 +385,8 @@ namespace cLauncher
             // parameters: debug text to log, color of text in debug window
             // ---- or - -> darkgray line
             if (sDebug == "----" || sDebug == "-") { sColor = System.Windows.Media.Colors.DarkGray.ToString(); }
-            System.Windows.Documents.FlowDocument flowDoc = new System.Windows.Documents.FlowDocument();
-            // The log keeps growing in the one document created in the constructor. The new
-            // FlowDocument made on the line above is thrown away.
-            flowDoc = tbDebugInfo.Document;
+            // The log keeps growing in the one document created in the constructor.
+            System.Windows.Documents.FlowDocument flowDoc = tbDebugInfo.Document;
             System.Windows.Documents.Paragraph paragraph = new System.Windows.Documents.Paragraph();
             System.Windows.Documents.Run completeString;
             if (bTimestamp == true)
