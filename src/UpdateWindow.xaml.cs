@@ -38,7 +38,7 @@ namespace cLauncher {
 			public OnComplete(EventWaitHandle handle) { eventWait = handle; }
 			public void Invoke(IInstallationJob installationJob, IInstallationCompletedCallbackArgs callbackArgs) {
 				eventWait.Set();
-				Application.Current.Dispatcher.Invoke(() => ((MainWindow)Application.Current.MainWindow).writeDebugUpdate($"In End"));
+				Application.Current.Dispatcher.Invoke(() => ((MainWindow)Application.Current.MainWindow).writeDebugUpdate("In End"));
 			}
 		}
 
@@ -62,7 +62,7 @@ namespace cLauncher {
 
 			// Criteria selects every update not yet installed.
 			ISearchResult result = updSearcher.Search("IsInstalled=0");
-			Dispatcher.Invoke(() => ((MainWindow)Application.Current.MainWindow).writeDebugUpdate($"Search complete"));
+			Dispatcher.Invoke(() => ((MainWindow)Application.Current.MainWindow).writeDebugUpdate("Search complete"));
 
 			// One unit per found update; each progress callback sets Value from the update's index.
 			Dispatcher.Invoke(() => {
