@@ -54,7 +54,6 @@ namespace cLauncher {
 			IUpdateSearcher updSearcher;
 			IUpdateInstaller updinstaller;
 			IInstallationJob job;
-			IInstallationResult instResult;
 			updSession = new UpdateSession();
 			updSearcher = updSession.CreateUpdateSearcher();
 			// Query the update service rather than only locally cached update data.
@@ -97,7 +96,7 @@ namespace cLauncher {
 			// finished.
 			InstallHandle.WaitOne();
 
-			instResult = updinstaller.EndInstall(job);
+			updinstaller.EndInstall(job);
 			InstallHandle.Close();
 		}
 
