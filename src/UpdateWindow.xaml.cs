@@ -78,8 +78,6 @@ namespace cLauncher {
 				Dispatcher.Invoke(() => ((MainWindow)Application.Current.MainWindow).writeDebugUpdate($"{count,2} - Adding: {update.KBArticleIDs[0]}"));
 			}
 
-			updinstaller.ClientApplicationID = "TEST";
-
 			// BeginInstall throws on an empty collection: nothing to do when the search found none.
 			if (updinstaller.Updates.Count == 0) {
 				InstallHandle.Close();
