@@ -42,7 +42,7 @@ namespace cLauncher {
 			}
 		}
 
-		// Runs on its own thread: the window is only reached through the Dispatcher.
+		// Runs on its own thread: the window, and Application.MainWindow too, is only reached through the Dispatcher.
 		public void Update() {
 			// Starts unsignaled; manual reset keeps it signaled once OnComplete sets it.
 			EventWaitHandle InstallHandle = new EventWaitHandle(false, EventResetMode.ManualReset);
